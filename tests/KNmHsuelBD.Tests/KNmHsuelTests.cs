@@ -82,6 +82,9 @@ namespace KNmHsuelBD.Tests
             Assert.Equal(new object[] { "ana", "clave" }, dataOut);
             Assert.Equal(1, Login("", out dataOut, out error));
             Assert.Equal("Falta el usuario", error);
+            backend.Close();
+            Assert.Equal(1, Login("ana", out dataOut, out error));
+            Assert.NotEmpty(error);
         }
 
         [Fact]
