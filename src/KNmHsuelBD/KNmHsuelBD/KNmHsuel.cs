@@ -58,7 +58,7 @@ namespace KNmHsuelBD
             if (Params is DBNull)
                 Params = "";
             object[] aParams;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 aParams = (object[])Params;
             else
             {
@@ -379,8 +379,7 @@ namespace KNmHsuelBD
             try
             {
                 var aDataIN = (object[])pDataIN;
-                int rValor = com.GenerarRMT(aDataIN);
-                return rValor;
+                return com.GenerarRMT(aDataIN);
             }
             catch (FaultException e)
             {
